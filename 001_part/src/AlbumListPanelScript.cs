@@ -639,7 +639,7 @@ public class AlbumListPanelScript : MonoBehaviour
         else
         {
             // Animate the selected album scrolling.
-            if (Input.GetKey(ApplicationSettings.NextPageKey))
+            if (Input.GetKey((KeyCode)ApplicationSettings.NextPageKey))
             {
                 if (m_selectedPanel != null)
                 {
@@ -659,7 +659,7 @@ public class AlbumListPanelScript : MonoBehaviour
                 }
             }
 
-            if (Input.GetKey(ApplicationSettings.PreviousPageKey))
+            if (Input.GetKey((KeyCode)ApplicationSettings.PreviousPageKey))
             {
                 if (m_selectedPanel != null)
                 {

@@ -32,8 +32,8 @@ public static class ApplicationSettings
     public static List<Mp3Album> FilteredAlbumList = new List<Mp3Album>();
     public static Dictionary<string, List<string>> PlayLists = new Dictionary<string, List<string>>();
     /// <summary>
-    /// Keyed by the lower-cased file name; LoadMp3Cache and SaveMp3Cache round-trip this key as the
-    /// first field of each line.
+    /// Keyed by the lower-cased file name; SaveMp3Cache writes the file name in its own case as the
+    /// first field of each line, and LoadMp3Cache keys it by that name lower-cased.
     /// </summary>
     public static Dictionary<string, Mp3File> Mp3Cache = new Dictionary<string, Mp3File>();
     public static List<QueueItem> SongQueue = new List<QueueItem>();
@@ -341,8 +341,8 @@ public static class ApplicationSettings
 	{
 		string finalPath = string.Empty;
 		string appPath = string.Empty;
-		appPath = string.Format(@"{0}\ClassicSoft\SimpleJukeBox", Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData));
-		finalPath = string.Format(@"{0}{1}", appPath, p_filename);
+		appPath = string.Format(@"{0}\ClassicSoft\SimpleJukeBox", Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData)).Replace('\\', Path.DirectorySeparatorChar);
+		finalPath = string.Format(@"{0}{1}", appPath, p_filename).Replace('\\', Path.DirectorySeparatorChar);
 		if (!Directory.Exists(appPath))
 		{
 			Directory.CreateDirectory(appPath);
@@ -609,9 +609,8 @@ public static class ApplicationSettings
 		foreach (string key in SongStats.Keys)
 		{
 			songStats = SongStats[key];
-			// The key is written, not SongFilename, so after a save and reload the names come back
-			// lower-cased.
-			sb.AppendLine(string.Format("{0}|{1}|{2}", key, songStats.PlayCount, songStats.SkipCount));
+			// SongFilename is written in its own case; LoadPlayStats keys it by the lower-cased name.
+			sb.AppendLine(string.Format("{0}|{1}|{2}", songStats.SongFilename, songStats.PlayCount, songStats.SkipCount));
 		}
 		File.WriteAllText(fullPath, sb.ToString());
 	}
@@ -819,7 +818,7 @@ public static class ApplicationSettings
 		foreach (string key in Mp3Cache.Keys)
 		{
 			mp3Data = Mp3Cache[key];
-			sb.AppendLine(string.Format("{0}|{1}|{2}|{3}|{4}", key, mp3Data.SongTitle, mp3Data.AlbumName, mp3Data.Artist, mp3Data.Genre));
+			sb.AppendLine(string.Format("{0}|{1}|{2}|{3}|{4}", mp3Data.FileName, mp3Data.SongTitle, mp3Data.AlbumName, mp3Data.Artist, mp3Data.Genre));
 		}
 		File.WriteAllText(fullpath, sb.ToString());
 	}

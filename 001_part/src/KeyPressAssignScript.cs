@@ -55,4 +55,24 @@ public class KeyPressAssignScript : MonoBehaviour
     {
 
     }
+
+    //-------------------------------------------------------------
+    // The first key released while the prompt shows is stored
+    // for KeyNameToAssign and takes effect at once.
+    //-------------------------------------------------------------
+    void Update()
+    {
+        foreach (KeyCode key in System.Enum.GetValues(typeof(KeyCode)))
+        {
+            if (Input.GetKeyUp(key))
+            {
+                ApplicationSettings.KeyBindings[KeyNameToAssign.ToLower()] = ((int)key).ToString();
+                ApplicationSettings.SaveKeyBindings();
+                ApplicationSettings.SetupKeyCodes();
+                CloseDialog();
+                KeyAssignmentScript.Instance().CreateButtonList();
+                return;
+            }
+        }
+    }
 }

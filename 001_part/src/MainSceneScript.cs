@@ -126,104 +126,104 @@ public class MainSceneScript : MonoBehaviour
 			uAudioPlayer _audio = (uAudioPlayer) FindObjectOfType(typeof (uAudioPlayer));
 
 			// GetKey, not GetKeyUp, so holding a volume key keeps changing the volume every frame.
-			if (Input.GetKey(ApplicationSettings.VolumeUpKey))
+			if (Input.GetKey((KeyCode)ApplicationSettings.VolumeUpKey))
 			{
 				HandleInput(string.Empty, "volumeup");
 			}
 
-			if (Input.GetKey(ApplicationSettings.VolumeDownKey))
+			if (Input.GetKey((KeyCode)ApplicationSettings.VolumeDownKey))
 			{
 				HandleInput(string.Empty, "volumedown");
 			}
 
-			if (Input.GetKeyUp(ApplicationSettings.EscapeKey))
+			if (Input.GetKeyUp((KeyCode)ApplicationSettings.EscapeKey))
 			{
 				HandleInput(string.Empty, "escape");
 			}
 
-			if (Input.GetKeyUp(ApplicationSettings.MenuKey))
+			if (Input.GetKeyUp((KeyCode)ApplicationSettings.MenuKey))
 			{
 				HandleInput(string.Empty, "menu");
 			}
 
-			if (Input.GetKeyUp(ApplicationSettings.SkipKey))
+			if (Input.GetKeyUp((KeyCode)ApplicationSettings.SkipKey))
 			{
 				HandleInput(string.Empty, "skipsong");
 			}
 
-			if (Input.GetKeyUp(ApplicationSettings.PauseKey))
+			if (Input.GetKeyUp((KeyCode)ApplicationSettings.PauseKey))
 			{
 				HandleInput(string.Empty, "pause");
 			}
 
 			// Paging is blocked once an album is chosen so the highlighted album stays on screen
 			// during song entry.
-			if (Input.GetKeyUp(ApplicationSettings.NextPageKey) && ApplicationSettings.AlbumNumberSelected == 0)
-			{
-				HandleInput(string.Empty, "flipright");
-			}
-
-			if (Input.GetKeyUp(ApplicationSettings.PreviousPageKey) && ApplicationSettings.AlbumNumberSelected == 0)
+			if (Input.GetKeyUp((KeyCode)ApplicationSettings.NextPageKey) && ApplicationSettings.AlbumNumberSelected == 0)
 			{
 				HandleInput(string.Empty, "flipleft");
 			}
 
-			if (Input.GetKeyUp(ApplicationSettings.AcceptKey))
+			if (Input.GetKeyUp((KeyCode)ApplicationSettings.PreviousPageKey) && ApplicationSettings.AlbumNumberSelected == 0)
+			{
+				HandleInput(string.Empty, "flipright");
+			}
+
+			if (Input.GetKeyUp((KeyCode)ApplicationSettings.AcceptKey))
 			{
 				HandleInput(string.Empty, "accept");
 			}
 
-			if (Input.GetKeyUp(ApplicationSettings.CancelKey))
+			if (Input.GetKeyUp((KeyCode)ApplicationSettings.CancelKey))
 			{
 				HandleInput(string.Empty, "cancel");
 			}
 
-			if (Input.GetKeyUp(ApplicationSettings.ZeroKey))
+			if (Input.GetKeyUp((KeyCode)ApplicationSettings.ZeroKey))
 			{
 				HandleInput("0", string.Empty);
 			}
 
-			if (Input.GetKeyUp(ApplicationSettings.OneKey))
+			if (Input.GetKeyUp((KeyCode)ApplicationSettings.OneKey))
 			{
 				HandleInput("1", string.Empty);
 			}
 
-			if (Input.GetKeyUp(ApplicationSettings.TwoKey))
+			if (Input.GetKeyUp((KeyCode)ApplicationSettings.TwoKey))
 			{
 				HandleInput("2", string.Empty);
 			}
 
-			if (Input.GetKeyUp(ApplicationSettings.ThreeKey))
+			if (Input.GetKeyUp((KeyCode)ApplicationSettings.ThreeKey))
 			{
 				HandleInput("3", string.Empty);
 			}
 
-			if (Input.GetKeyUp(ApplicationSettings.FourKey))
+			if (Input.GetKeyUp((KeyCode)ApplicationSettings.FourKey))
 			{
 				HandleInput("4", string.Empty);
 			}
 
-			if (Input.GetKeyUp(ApplicationSettings.FiveKey))
+			if (Input.GetKeyUp((KeyCode)ApplicationSettings.FiveKey))
 			{
 				HandleInput("5", string.Empty);
 			}
 
-			if (Input.GetKeyUp(ApplicationSettings.SixKey))
+			if (Input.GetKeyUp((KeyCode)ApplicationSettings.SixKey))
 			{
 				HandleInput("6", string.Empty);
 			}
 
-			if (Input.GetKeyUp(ApplicationSettings.SevenKey))
+			if (Input.GetKeyUp((KeyCode)ApplicationSettings.SevenKey))
 			{
 				HandleInput("7", string.Empty);
 			}
 
-			if (Input.GetKeyUp(ApplicationSettings.EightKey))
+			if (Input.GetKeyUp((KeyCode)ApplicationSettings.EightKey))
 			{
 				HandleInput("8", string.Empty);
 			}
 
-			if (Input.GetKeyUp(ApplicationSettings.NineKey))
+			if (Input.GetKeyUp((KeyCode)ApplicationSettings.NineKey))
 			{
 				HandleInput("9", string.Empty);
 			}

@@ -23,8 +23,8 @@ public class Mp3File : IComparable
     {
         FileName = p_fileName;
         //Get The Album Name, It Is The Folder The File Is In
-        AlbumName = p_fileName.Substring(0, p_fileName.LastIndexOf('\\'));
-        AlbumName = AlbumName.Substring(AlbumName.LastIndexOf('\\') + 1);
+        AlbumName = p_fileName.Substring(0, p_fileName.LastIndexOf(System.IO.Path.DirectorySeparatorChar));
+        AlbumName = AlbumName.Substring(AlbumName.LastIndexOf(System.IO.Path.DirectorySeparatorChar) + 1);
     }
 
     public int CompareTo(object obj)

@@ -197,27 +197,27 @@ public class SearchEntryPanelScript : MonoBehaviour
     {
         // Reads keys every frame. MainSceneScript stops handling keys while this panel shows, so
         // accept and cancel here edit the search text.
-        if (Input.GetKeyUp(ApplicationSettings.EscapeKey) && Instance().IsShowing())
+        if (Input.GetKeyUp((KeyCode)ApplicationSettings.EscapeKey) && Instance().IsShowing())
         {
             Instance().CloseDialog(false);
         }
 
-        if (Input.GetKeyUp(ApplicationSettings.NextPageKey))
+        if (Input.GetKeyUp((KeyCode)ApplicationSettings.NextPageKey))
         {
             ScrollRight();
         }
 
-        if (Input.GetKeyUp(ApplicationSettings.PreviousPageKey))
+        if (Input.GetKeyUp((KeyCode)ApplicationSettings.PreviousPageKey))
         {
             ScrollLeft();
         }
 
-        if (Input.GetKeyUp(ApplicationSettings.AcceptKey))
+        if (Input.GetKeyUp((KeyCode)ApplicationSettings.AcceptKey))
         {
             AcceptCharacter();
         }
 
-        if (Input.GetKeyUp(ApplicationSettings.CancelKey))
+        if (Input.GetKeyUp((KeyCode)ApplicationSettings.CancelKey))
         {
             ClearCharacter();
         }

@@ -179,6 +179,11 @@ public class StartupScript : MonoBehaviour
                     }
                 }
 
+                if (ApplicationSettings.IgnoreAlbumList.Contains(newMp3File.AlbumName.ToLower()))
+                {
+                    continue;
+                }
+
                 ApplicationSettings.SongCount++;
 
                 // Albums are grouped by exact tag name, so names that differ only in case become
