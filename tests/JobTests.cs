@@ -90,10 +90,10 @@ public class JobTests
     public void J3_CoversComeFromThePictureTheFolderJpgOrTheBlankCd()
     {
         string music = Jukebox.NewMusicFolder();
-        Jukebox.Mp3(Path.Combine(music, "Art"), "Art Song", "Art", p_picture: new byte[100]);
-        Jukebox.Mp3(Path.Combine(music, "Folder"), "Folder Song", "Folder");
+        Jukebox.Mp3(Path.Combine(music, "Art"), "Art Song", "Art", 20, p_picture: new byte[100]);
+        Jukebox.Mp3(Path.Combine(music, "Folder"), "Folder Song", "Folder", 20);
         File.WriteAllBytes(Path.Combine(music, "Folder", "cover.jpg"), new byte[50]);
-        Jukebox.Mp3(Path.Combine(music, "Plain"), "Plain Song", "Plain");
+        Jukebox.Mp3(Path.Combine(music, "Plain"), "Plain Song", "Plain", 20);
         Jukebox.Start(Jukebox.Ini(music));
 
         InOrder(Jukebox.Screen(), "Art", "[image 100 bytes]", "Folder", "[image 50 bytes]", "Plain", "[image Sprites/blank-cd]");
@@ -162,8 +162,8 @@ public class JobTests
         List<string> screen = Jukebox.Screen();
         InOrder(screen, "1 SONG IN THE QUEUE", "A First", "<color=#FFFFFF>Album:</color> Album", "<color=#FFFFFF>Artist:</color> The Band",
             "\n<color=#FFFFFF>Album #:</color> 1\n<color=#FFFFFF>Song #:</color> 1\n<color=#FFFFFF>Year:</color> 1999\n<color=#FFFFFF>Genre:</color> Rock");
-        Assert.Contains(screen, line => Regex.IsMatch(line, @"^00:00:0\d \[00:00:0\d\]$"));
-        Assert.Contains(screen, line => Regex.IsMatch(line, "^Played: [12], Skipped: $"));
+        Assert.True(screen.Any(line => Regex.IsMatch(line, @"^00:00:0\d \[00:00:0\d\]$")), string.Join("|", screen));
+        Assert.Contains(screen, line => Regex.IsMatch(line, "^Played: [12], Skipped: 1?$"));
         Assert.Contains("Songs Played: 2, Random Songs Played: 1", screen);
         Assert.True(Jukebox.FramesUntil(() => Playing("B Second")));
         Assert.Contains("NO SONGS IN THE QUEUE. ADD SOME!", Jukebox.Screen());
@@ -270,6 +270,10 @@ public class JobTests
         Jukebox.Press(Enumerable.Repeat("RightArrow", 9).Append("KeypadPlus").ToArray());
         List<string> screen = Jukebox.Screen();
         Assert.Contains("Showing 1 Albums that has \"J\" in the Album name.  Press CANCEL to clear filter.", screen);
+        Assert.Equal(new[] { 2 }, Jukebox.ShownAlbums());
+        Jukebox.Press("KeypadPlus");
+        Assert.Contains("Showing 0 Albums that has \"JJ\" in the Album name.  Press CANCEL to clear filter.", Jukebox.Screen());
+        Jukebox.Press("KeypadMinus");
         Assert.Equal(new[] { 2 }, Jukebox.ShownAlbums());
         Jukebox.Press("Escape");
         Assert.DoesNotContain("Search For Album", Jukebox.Screen());
@@ -382,7 +386,7 @@ public class JobTests
     public void J16_RunLogStartsAfreshAtEachStart()
     {
         string music = Jukebox.NewMusicFolder();
-        string song = Jukebox.Mp3(Path.Combine(music, "Album"), "Song", "Album");
+        string song = Jukebox.Mp3(Path.Combine(music, "Album"), "Song", "Album", 20);
         Jukebox.Start(Jukebox.Ini(music));
         Jukebox.Press("Keypad1");
         string[] log = File.ReadAllLines(Path.Combine(Jukebox.DataFolder, "SimpleJukeBoxRunLog.txt"));

@@ -73,9 +73,9 @@ public class RuleTests
     {
         string music = Jukebox.NewMusicFolder();
         string tooShort = Jukebox.Mp3(Path.Combine(music, "Album"), "A Short", "Album", 0.5);
-        string tooLong = Jukebox.Mp3(Path.Combine(music, "Album"), "B Long", "Album", 5);
-        Jukebox.Mp3(Path.Combine(music, "Album"), "C Fine", "Album", 3);
-        Jukebox.Start(Jukebox.Ini(music, "MaxSongLength=00:00:03\n"));
+        string tooLong = Jukebox.Mp3(Path.Combine(music, "Album"), "B Long", "Album", 12);
+        Jukebox.Mp3(Path.Combine(music, "Album"), "C Fine", "Album", 9);
+        Jukebox.Start(Jukebox.Ini(music, "MaxSongLength=00:00:10\n"));
         Assert.True(Jukebox.FramesUntil(() => Jukebox.Screen().Contains("Songs Played: 1, Random Songs Played: 1"), 30));
 
         Jukebox.Press("Keypad1", "KeypadPlus", "Keypad1", "KeypadPlus", "Keypad1", "KeypadPlus", "Keypad2", "KeypadPlus", "Keypad1", "KeypadPlus", "Keypad3", "KeypadPlus", "Tab");

@@ -22,7 +22,7 @@ namespace uAudio
     {
         private readonly object m_lock = new object();
         private MpegFile m_file;
-        private int m_generation;
+        private volatile int m_generation;
         private volatile PlayBackState m_state = PlayBackState.Stopped;
         private long m_playedTicks;
 
