@@ -20,7 +20,7 @@ public static class Scenes
 
     private static void BuildStartup()
     {
-        Canvas = Make("Canvas", null, 1024, 768);
+        Canvas = MakeCanvas();
         StartupScript startup = Make("Startup", Canvas).AddComponent<StartupScript>();
         startup.MainLabel = Label("MainLabel", startup.gameObject);
         startup.ProgressLabel = Label("ProgressLabel", startup.gameObject);
@@ -28,7 +28,7 @@ public static class Scenes
 
     private static void BuildMain()
     {
-        Canvas = Make("Canvas", null, 1024, 768);
+        Canvas = MakeCanvas();
         GameObject menuButtonPrefab = Prefab(MenuButton("MenuButton", null, string.Empty, null).gameObject);
 
         MainSceneScript main = Make("MainScene", Canvas).AddComponent<MainSceneScript>();
@@ -161,13 +161,25 @@ public static class Scenes
         return panel.gameObject;
     }
 
+    /// <summary>
+    /// As an overlay canvas whose Canvas Scaler fits the 1024x768 layout to the screen's width: it
+    /// sits at the middle of the screen and is scaled with it.
+    /// </summary>
+    private static GameObject MakeCanvas()
+    {
+        GameObject canvas = Make("Canvas", null, 1024, 768);
+        canvas.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f);
+        canvas.transform.localScale = new Vector3(Screen.width / 1024f, Screen.width / 1024f, 1f);
+        return canvas;
+    }
+
     private static GameObject Make(string p_name, GameObject p_parent, float p_width = 0, float p_height = 0)
     {
         GameObject go = new GameObject(p_name);
         ((RectTransform)go.transform).sizeDelta = new Vector2(p_width, p_height);
         if (p_parent != null)
         {
-            go.transform.SetParent(p_parent.transform);
+            go.transform.SetParent(p_parent.transform, false);
         }
         return go;
     }

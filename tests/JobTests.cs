@@ -84,6 +84,8 @@ public class JobTests
         InOrder(screen, "5 songs in 5 albums found.", "Version 1.3", "1", "A Album", "[image Sprites/blank-cd]", "0", "All Tracks", "1", "A Song", "4", "D Album", "All Tracks", "D Song", "NO SONGS IN THE QUEUE. ADD SOME!");
         Assert.DoesNotContain("E Album", screen);
         Assert.Equal(new[] { 1, 2, 3, 4 }, Jukebox.ShownAlbums());
+        Transform content = AlbumListPanelScript.Instance().AlbumListContentPanel;
+        Assert.Equal(4, Enumerable.Range(0, content.childCount).Select(i => Math.Round(content.GetChild(i).localPosition.x) + "," + Math.Round(content.GetChild(i).localPosition.y)).Distinct().Count());
     }
 
     [Fact]
@@ -93,13 +95,22 @@ public class JobTests
         Jukebox.Mp3(Path.Combine(music, "Art"), "Art Song", "Art", 20, p_picture: new byte[100]);
         Jukebox.Mp3(Path.Combine(music, "Folder"), "Folder Song", "Folder", 20);
         File.WriteAllBytes(Path.Combine(music, "Folder", "cover.jpg"), new byte[50]);
-        Jukebox.Mp3(Path.Combine(music, "Plain"), "Plain Song", "Plain", 20);
+        string plain = Jukebox.Mp3(Path.Combine(music, "Plain"), "Plain Song", "Plain", 20);
         Jukebox.Start(Jukebox.Ini(music));
 
         InOrder(Jukebox.Screen(), "Art", "[image 100 bytes]", "Folder", "[image 50 bytes]", "Plain", "[image Sprites/blank-cd]");
         Jukebox.Press("Keypad2", "KeypadPlus", "Keypad1", "KeypadPlus", "Tab");
         Assert.True(Playing("Folder Song"));
         Assert.Equal("[image 50 bytes]", Jukebox.Screen()[Jukebox.Screen().LastIndexOf("Folder Song") - 1]);
+        Sprite cover = UnityEngine.Object.FindObjectOfType<CurrentAlbumScript>().AlbumCover.sprite;
+        Jukebox.Press("Tab");
+        Assert.True(cover == null);
+
+        File.WriteAllText(plain, "no longer an mp3");
+        Jukebox.Restart();
+        InOrder(Jukebox.Screen(), "Plain", "[image Sprites/blank-cd]", "All Tracks", "1", plain);
+        Jukebox.Press("Keypad3", "KeypadPlus", "Keypad1", "KeypadPlus", "Tab");
+        Assert.Contains("NO SONGS IN THE QUEUE. ADD SOME!", Jukebox.Screen());
     }
 
     [Fact]
@@ -108,14 +119,17 @@ public class JobTests
         string music = Jukebox.NewMusicFolder();
         for (int i = 1; i <= 10; i++)
         {
-            Jukebox.Mp3(Path.Combine(music, "A" + i), "Song " + i, string.Format("Album {0:00}", i));
+            Jukebox.Mp3(Path.Combine(music, "A" + i), "Song " + i, string.Format("Album {0:00}", i), p_picture: new byte[i]);
         }
         Jukebox.Start(Jukebox.Ini(music));
+        Transform content = AlbumListPanelScript.Instance().AlbumListContentPanel;
+        Sprite cover = Enumerable.Range(0, content.childCount).Select(i => content.GetChild(i).GetComponent<AlbumPanelScript>()).Single(panel => panel.AlbumNumberLabel.text == "1").AlbumCover.sprite;
 
         Jukebox.Press("RightArrow");
         Assert.Equal(new[] { 3, 4, 5, 6 }, Jukebox.ShownAlbums());
         Jukebox.Press("LeftArrow");
         Assert.Equal(new[] { 1, 2, 3, 4 }, Jukebox.ShownAlbums());
+        Assert.True(cover == null);
         Jukebox.Press("LeftArrow");
         Assert.Equal(new[] { 1, 2, 3, 4 }, Jukebox.ShownAlbums());
     }
@@ -129,13 +143,14 @@ public class JobTests
             Jukebox.Mp3(Path.Combine(music, "A" + i), "Only " + i, "Album " + i, 20);
         }
         Jukebox.Mp3(Path.Combine(music, "A5"), "Second", "Album 5", 20);
-        Jukebox.Start(Jukebox.Ini(music));
+        Jukebox.Start(Jukebox.Ini(music, "ScreenWidth=512\nScreenHeight=384\n"));
 
         Jukebox.Press("Keypad5", "KeypadPlus");
         InOrder(Jukebox.Screen(), "Album #", "5", "Song #");
         Assert.Contains(5, Jukebox.ShownAlbums());
         Jukebox.Press("Keypad2", "KeypadPlus");
         InOrder(Jukebox.Screen(), "1 SONG IN THE QUEUE", "5", "2", "Second", "Album 5");
+        Assert.Equal(1f, QueuePanelScript.Instance().ContentPanel.GetChild(0).localScale.x);
         Jukebox.Press("Keypad5", "KeypadPlus", "Keypad0", "KeypadPlus");
         Assert.Contains("3 SONGS IN THE QUEUE", Jukebox.Screen());
         Jukebox.Press("Keypad1", "KeypadPlus", "Keypad7", "KeypadPlus");
@@ -281,6 +296,10 @@ public class JobTests
         Jukebox.Press("KeypadMinus", "KeypadMinus");
         Assert.DoesNotContain(Jukebox.Screen(), line => line.StartsWith("Showing"));
         Assert.Equal(new[] { 1, 2, 3 }, Jukebox.ShownAlbums());
+
+        Jukebox.Press("Space", "Keypad3", "Keypad2", "KeypadPlus", "KeypadPlus", "Escape", "Keypad5", "KeypadPlus");
+        InOrder(Jukebox.Screen(), "Album #", "5", "Song #", "Showing 0 Albums that has \"JAA\" in the Album name.  Press CANCEL to clear filter.");
+        Assert.DoesNotContain("Exception", Jukebox.Errors());
     }
 
     [Fact]
@@ -289,7 +308,7 @@ public class JobTests
         string music = Jukebox.NewMusicFolder();
         Jukebox.Mp3(Path.Combine(music, "R"), "Stone", "Rock Album", 20);
         Jukebox.Mp3(Path.Combine(music, "J"), "Blue", "Jazz Time", 20);
-        Jukebox.Start(Jukebox.Ini(music, "EnableTouchFeatures=true\n"));
+        Jukebox.Start(Jukebox.Ini(music, "EnableTouchFeatures=true\nScreenWidth=512\nScreenHeight=384\n"));
         InOrder(Jukebox.Screen(), "Touch Panel", "Flip Left", "Flip Right");
         Assert.Contains("Touch HERE for more options!", Jukebox.Screen());
 
@@ -303,6 +322,7 @@ public class JobTests
         Jukebox.Click(";search");
         Assert.Contains("Close", Jukebox.Screen());
         Jukebox.Click("2. Search For Album");
+        Assert.Equal(1f, TouchSearchPanelScript.Instance().InputButtonPanel.GetChild(0).localScale.x);
         Jukebox.Click("J");
         Assert.Contains("Showing 1 Albums that has \"J\" in the Album name.  Press CANCEL to clear filter.", Jukebox.Screen());
         Jukebox.Click("Delete");
@@ -342,7 +362,7 @@ public class JobTests
         string dropper = Jukebox.Mp3(Path.Combine(music, "Drop"), "Dropper", "Drop Album", 20);
         string keeper = Jukebox.Mp3(Path.Combine(music, "Keep"), "Keeper", "Keep Album", 20);
         string keeperTwo = Jukebox.Mp3(Path.Combine(music, "Keep"), "Keeper Two", "Keep Album", 20);
-        Jukebox.Start(Jukebox.Ini(music), ("SimpleJukeBoxPlayLists.txt", "[Party]\n" + keeper + "\n" + dropper + "\n"));
+        Jukebox.Start(Jukebox.Ini(music), ("SimpleJukeBoxPlayLists.txt", "[Party]\n" + keeper + "\n" + Path.Combine(music, "Gone.mp3") + "\n" + dropper + "\n"));
 
         Jukebox.Press("Space", "Keypad5", "Keypad2");
         Assert.Contains("0. Queue Play List \"Party\"", Jukebox.Screen());
@@ -361,6 +381,8 @@ public class JobTests
         InOrder(Jukebox.Screen(), "1", "Keep Album", "All Tracks", "Keeper");
         Assert.DoesNotContain("Keeper Two", Jukebox.Screen());
         Assert.DoesNotContain("Drop Album", Jukebox.Screen());
+        Jukebox.Press("Space", "Keypad5", "Keypad2", "Keypad0");
+        Assert.Contains("1 SONG IN THE QUEUE", Jukebox.Screen());
     }
 
     [Fact]
@@ -423,5 +445,9 @@ public class JobTests
         Assert.True(background);
         Assert.NotEqual(Environment.CurrentManagedThreadId, thread);
         release.Set();
+
+        // An action that throws ends its own thread only; the test host would die otherwise.
+        NAudio.runFunc.fireSafe(() => throw new InvalidOperationException());
+        Thread.Sleep(200);
     }
 }

@@ -30,6 +30,7 @@ public static class Jukebox
         SceneManager.LoadScene(0);
         EngineHost.RunFrame(0.03f);
         ResetStatics();
+        Console.SetError(s_errors = new StringWriter());
         Directory.CreateDirectory(DataFolder);
         foreach (string file in Directory.GetFiles(DataFolder))
         {
@@ -63,6 +64,16 @@ public static class Jukebox
     {
         Assert.True(FramesUntil(() => Screen().Any(line => line.EndsWith("albums found.")), 300), string.Join("\n", Screen()));
         Frames(5);
+    }
+
+    private static StringWriter s_errors = new StringWriter();
+
+    /// <summary>
+    /// What the engine logged since the start, such as the exceptions it caught.
+    /// </summary>
+    public static string Errors()
+    {
+        return s_errors.ToString();
     }
 
     private static Dictionary<FieldInfo, object> s_initialValues;
@@ -171,16 +182,18 @@ public static class Jukebox
     }
 
     /// <summary>
-    /// The album numbers a user sees: at each panel position, the panel drawn last.
+    /// The album numbers a user sees: at each panel position, the panel drawn last; optionally only
+    /// those not dimmed.
     /// </summary>
-    public static List<int> ShownAlbums()
+    public static List<int> ShownAlbums(bool p_undimmedOnly = false)
     {
         Transform content = AlbumListPanelScript.Instance().AlbumListContentPanel;
         Dictionary<string, string> top = new Dictionary<string, string>();
         for (int i = 0; i < content.childCount; i++)
         {
             Transform panel = content.GetChild(i);
-            top[Math.Round(panel.localPosition.x) + "," + Math.Round(panel.localPosition.y)] = panel.GetComponent<AlbumPanelScript>().AlbumNumberLabel.text;
+            AlbumPanelScript script = panel.GetComponent<AlbumPanelScript>();
+            top[Math.Round(panel.localPosition.x) + "," + Math.Round(panel.localPosition.y)] = p_undimmedOnly && script.DimPanel != panel.GetChild(0) ? string.Empty : script.AlbumNumberLabel.text;
         }
         return top.Values.Where(number => number != string.Empty).Select(int.Parse).OrderBy(number => number).ToList();
     }

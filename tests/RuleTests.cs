@@ -58,9 +58,10 @@ public class RuleTests
         Jukebox.Press("KeypadMinus");
         Assert.DoesNotContain("Album #", Jukebox.Screen());
 
-        Jukebox.Press("Keypad9", "KeypadPlus");
+        Jukebox.Press(Enumerable.Repeat("Keypad9", 10).Prepend("RightArrow").Append("KeypadPlus").ToArray());
         screen = Jukebox.Screen();
         Assert.Equal("3", screen[screen.IndexOf("Album #") + 1]);
+        Assert.Equal(new[] { 3 }, Jukebox.ShownAlbums(true));
         Jukebox.Press("Keypad5", "KeypadPlus");
         Assert.Contains("NO SONGS IN THE QUEUE. ADD SOME!", Jukebox.Screen());
         Assert.DoesNotContain("Song #", Jukebox.Screen());

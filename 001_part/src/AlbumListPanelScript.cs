@@ -233,11 +233,11 @@ public class AlbumListPanelScript : MonoBehaviour
                 case 4:
                     // The spare panels start on the left column and are sent behind the siblings
                     // so the visible panels cover them.
-                    l_artist.transform.localPosition = m_panelList[0].transform.position;
+                    l_artist.transform.localPosition = m_panelList[0].transform.localPosition;
                     l_artist.transform.SetAsFirstSibling();
                     break;
                 case 5:
-                    l_artist.transform.localPosition = m_panelList[1].transform.position;
+                    l_artist.transform.localPosition = m_panelList[1].transform.localPosition;
                     l_artist.transform.SetAsFirstSibling();
                     break;
             }
@@ -385,7 +385,6 @@ public class AlbumListPanelScript : MonoBehaviour
 
         if (CurrentAlbumNumber >= ApplicationSettings.FilteredAlbumList.Count)
         {
-            CurrentAlbumNumber = ApplicationSettings.FilteredAlbumList.Count;
             return;
         }
 
@@ -455,7 +454,7 @@ public class AlbumListPanelScript : MonoBehaviour
 
         if (!l_found)
         {
-            if (p_albumNumber > ApplicationSettings.FilteredAlbumList.Count)
+            if (p_albumNumber > ApplicationSettings.FilteredAlbumList.Count && ApplicationSettings.FilteredAlbumList.Count > 0)
             {
                 m_targetAlbumNumber = ApplicationSettings.FilteredAlbumList.Count - 1;
                 MainSceneScript.AlbumNumber = ApplicationSettings.FilteredAlbumList[m_targetAlbumNumber].AlbumNumber.ToString();

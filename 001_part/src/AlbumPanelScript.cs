@@ -12,6 +12,9 @@ public class AlbumPanelScript : MonoBehaviour {
     public Image AlbumCover;
     public Transform DimPanel;
 
+    private Texture2D m_coverTexture = null;
+    private Sprite m_coverSprite = null;
+
     /// <summary>
     /// Refills this panel with one album, or blanks it when p_album is null. Old song rows are
     /// destroyed first so rows never accumulate across refills.
@@ -33,7 +36,12 @@ public class AlbumPanelScript : MonoBehaviour {
             GameObject.Destroy(l_deletePanel);
         }
 
-        if (p_album == null)
+        // The cover made for the album shown before is released, since each refill makes a new one.
+        Destroy(m_coverSprite);
+        Destroy(m_coverTexture);
+
+        // An album without songs has nothing to show, so it is blanked like a missing one.
+        if (p_album == null || p_album.SongList.Count == 0)
         {
             AlbumNumberLabel.text = string.Empty;
             AlbumTitleLabel.text = string.Empty;
@@ -43,11 +51,6 @@ public class AlbumPanelScript : MonoBehaviour {
             }
             return;
         }
-
-        // An album without songs keeps the labels and cover it showed before, since only the song
-        // rows were cleared.
-        if (p_album.SongList.Count == 0)
-            return;
 
         AlbumNumberLabel.text = p_album.AlbumNumber.ToString("#,#");
         AlbumTitleLabel.text = p_album.AlbumName;
@@ -67,7 +70,7 @@ public class AlbumPanelScript : MonoBehaviour {
             }
             // The cover comes from the first song's embedded picture, else the first .jpg in that
             // song's folder, else the blank CD sprite.
-            if (l_song.Mp3Data.Tag.Pictures.Length > 0)
+            if (l_song.Mp3Data != null && l_song.Mp3Data.Tag.Pictures.Length > 0)
             {
                 l_imageByte = l_song.Mp3Data.Tag.Pictures[0].Data.Data;
                 // LoadImage resizes the texture to the image's own size, so the starting
@@ -94,6 +97,8 @@ public class AlbumPanelScript : MonoBehaviour {
                 }
 
             }
+            m_coverTexture = texture;
+            m_coverSprite = l_sprite;
         }
 
         if (p_album.SongList.Count > 0)

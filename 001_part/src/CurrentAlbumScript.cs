@@ -15,6 +15,9 @@ public class CurrentAlbumScript : MonoBehaviour
 	public Text JukeStatsLabel;
 	public Text InfoLineLabel;
 
+    private Texture2D m_coverTexture = null;
+    private Sprite m_coverSprite = null;
+
     void Start()
     {
 		SongTitleLabel.text = string.Empty;
@@ -120,11 +123,16 @@ public class CurrentAlbumScript : MonoBehaviour
             mp3Data.Mp3Data = ApplicationSettings.GetMp3TagFromFile(filename);
         }
         tagData = mp3Data.Mp3Data;
+        // A file whose tag can't be read is already on the bad list; it is left out, so the next
+        // song follows.
+        if (tagData == null)
+        {
+            return;
+        }
 
         songPlayer = (uAudio.uAudioPlayer)FindObjectOfType(typeof(uAudio.uAudioPlayer));
         if (SongTitleLabel != null)
         {
-		    // If GetMp3TagFromFile returned null, tagData is null and this line throws.
 		    SongTitleLabel.text = tagData.Tag.Title;
         }
         if (AlbumTitleLabel != null)
@@ -150,6 +158,9 @@ public class CurrentAlbumScript : MonoBehaviour
 
 		if (AlbumCover != null)
         {
+            // The cover made for the song before is released, since each song makes a new one.
+            Destroy(m_coverSprite);
+            Destroy(m_coverTexture);
 		    if (tagData.Tag.Pictures.Length > 0)
             {
 				imageData = tagData.Tag.Pictures[0].Data.Data;
@@ -179,6 +190,8 @@ public class CurrentAlbumScript : MonoBehaviour
                     AlbumCover.sprite = Resources.Load<Sprite>(@"Sprites/blank-cd");
                 }
             }
+            m_coverTexture = texTmp;
+            m_coverSprite = sp;
         }
 
         // The song is started before the length check because TotalTime is only known once it is

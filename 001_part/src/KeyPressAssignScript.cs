@@ -62,6 +62,10 @@ public class KeyPressAssignScript : MonoBehaviour
     //-------------------------------------------------------------
     void Update()
     {
+        if (!IsShowing())
+        {
+            return;
+        }
         foreach (KeyCode key in System.Enum.GetValues(typeof(KeyCode)))
         {
             if (Input.GetKeyUp(key))

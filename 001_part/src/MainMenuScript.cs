@@ -279,17 +279,21 @@ public class MainMenuScript : MonoBehaviour
                     foreach (string song in songList)
                     {
 
-                        // Reset for each song. albumNumber is not reset, so a song missing from
-                        // the cache reuses the album from the song before it.
+                        // Reset for each song. A song missing from the cache or from the album
+                        // list is skipped.
                         queueItem = null;
                         songNumber = 0;
-                        if (ApplicationSettings.Mp3Cache.ContainsKey(song.ToLower()))
+                        if (ApplicationSettings.Mp3Cache.ContainsKey(song.ToLower()) && ApplicationSettings.Mp3Cache[song.ToLower()].ParentAlbum != null)
                         {
                             // Album and song numbers are 1-based in the cache, so subtract one to
                             // get list indexes.
                             albumNumber = ApplicationSettings.Mp3Cache[song.ToLower()].ParentAlbum.AlbumNumber - 1;
                             songNumber =  ApplicationSettings.Mp3Cache[song.ToLower()].SongNumber - 1;
 
+                        }
+                        else
+                        {
+                            continue;
                         }
 
                         //  make sure the number populates an album
@@ -552,11 +556,13 @@ public class MainMenuScript : MonoBehaviour
 
 
         //-------------------------------------------------------------
-        //  key assignments
+        //  key assignments, only while the menu shows
         //-------------------------------------------------------------
+        if (!Instance().IsMenuShowing())
+        {
+            return;
+        }
         if (Input.GetKeyUp((KeyCode)ApplicationSettings.ZeroKey)) { HandleKeyPress(ApplicationSettings.ZeroKey); }
-        // Digit keys are polled whether or not the menu is showing, so they act on whatever
-        // buttons the last menu left behind.
         if (Input.GetKeyUp((KeyCode)ApplicationSettings.OneKey)) { HandleKeyPress(ApplicationSettings.OneKey); }
         if (Input.GetKeyUp((KeyCode)ApplicationSettings.TwoKey)) { HandleKeyPress(ApplicationSettings.TwoKey); }
         if (Input.GetKeyUp((KeyCode)ApplicationSettings.ThreeKey)) { HandleKeyPress(ApplicationSettings.ThreeKey); }

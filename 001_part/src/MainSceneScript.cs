@@ -228,10 +228,10 @@ public class MainSceneScript : MonoBehaviour
 				HandleInput("9", string.Empty);
 			}
 
-			// Caps entry at 10 digits so int.Parse in accept does not get an oversized string.
-			if (InputString.Length > 10)
+			// Caps entry at 9 digits so int.Parse in accept always gets a number that fits an int.
+			if (InputString.Length > 9)
 			{
-				InputString = InputString.Substring(0, 10);
+				InputString = InputString.Substring(0, 9);
 			}
 
 			// The four branches map entry state to panels: typing album, typing song, album chosen

@@ -67,10 +67,10 @@ public class QueuePanelScript : MonoBehaviour
 				_queueItem = Instantiate(QueueItemPrefab);
 				_queueItemControl = _queueItem.GetComponent<QueueItemScript>();
 				_queueItemControl.Mp3File = _song.Mp3File;
-				// Scale is reset before parenting; the row then keeps world scale when SetParent
-				// is called.
+				// Scale is reset before parenting; SetParent keeps the local values, so the row
+				// takes the panel's scale.
 				_queueItem.transform.localScale = new Vector3(1, 1, 1);
-				_queueItem.transform.SetParent(ContentPanel);
+				_queueItem.transform.SetParent(ContentPanel, false);
 			}
 		}
 }

@@ -251,7 +251,7 @@ public class StartupScript : MonoBehaviour
             }
 
             // Both files are written only when a new tag was read; files marked bad during this
-            // scan are saved only in that case.
+            // scan were already saved by AddBadFile.
             if (cacheUpdated)
             {
                 m_progressText = "Saving Cache...";

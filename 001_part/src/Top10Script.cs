@@ -273,6 +273,12 @@ public class Top10Script : MonoBehaviour
             Instance().CloseDialog(false);
         }
 
+        // Digits pick a song only while the dialog shows.
+        if (!Instance().IsMenuShowing())
+        {
+            return;
+        }
+
         if (Input.GetKeyUp((KeyCode)ApplicationSettings.ZeroKey))
         {
             HandleKeyPress(ApplicationSettings.ZeroKey);

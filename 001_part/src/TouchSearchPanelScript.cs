@@ -140,9 +140,8 @@ public class TouchSearchPanelScript : MonoBehaviour
             button.GetComponent<Button>().onClick.AddListener(() => { ButtonClick(string.Format("{0};", charLetter)); });
 
             button.transform.localScale = new Vector3(1, 1, 1);
-            // Scale is set before parenting here, so the parent's scale may still change the
-            // result.
-            button.transform.SetParent(InputButtonPanel);
+            // Scale is set before parenting here, so SetParent keeps the local values.
+            button.transform.SetParent(InputButtonPanel, false);
         }
     }
 

@@ -59,6 +59,11 @@ namespace UnityEngine
             return !(p_a == p_b);
         }
 
+        public static Vector3 Scale(Vector3 p_a, Vector3 p_b)
+        {
+            return new Vector3(p_a.x * p_b.x, p_a.y * p_b.y, p_a.z * p_b.z);
+        }
+
         public static Vector3 MoveTowards(Vector3 p_current, Vector3 p_target, float p_maxDistanceDelta)
         {
             Vector3 d = p_target - p_current;
@@ -95,8 +100,13 @@ namespace UnityEngine
 
     public static class Screen
     {
+        public static int width { get; private set; } = 1024;
+        public static int height { get; private set; } = 768;
+
         public static void SetResolution(int p_width, int p_height, bool p_fullscreen)
         {
+            width = p_width;
+            height = p_height;
         }
     }
 
@@ -393,6 +403,11 @@ namespace UnityEngine
 
         private static void DestroyNow(Object p_object)
         {
+            if (!(p_object is GameObject) && !(p_object is Component))
+            {
+                p_object.m_destroyed = true;
+                return;
+            }
             if (p_object is Component component && !(p_object is Transform))
             {
                 component.m_destroyed = true;

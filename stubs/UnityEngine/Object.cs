@@ -114,7 +114,7 @@ namespace UnityEngine
             }
             foreach (Transform child in from.m_children)
             {
-                CopyTree(child.gameObject, p_map).transform.SetParent(to);
+                CopyTree(child.gameObject, p_map).transform.SetParent(to, false);
             }
             return copy;
         }
@@ -260,10 +260,18 @@ namespace UnityEngine
         public Vector3 localPosition;
         public Vector3 localScale = new Vector3(1, 1, 1);
 
+        /// <summary>
+        /// The scale in the world: the parents' scales times this one.
+        /// </summary>
+        public Vector3 lossyScale
+        {
+            get { return m_parent is null ? localScale : Vector3.Scale(m_parent.lossyScale, localScale); }
+        }
+
         public Vector3 position
         {
-            get { return m_parent is null ? localPosition : m_parent.position + localPosition; }
-            set { localPosition = m_parent is null ? value : value - m_parent.position; }
+            get { return m_parent is null ? localPosition : m_parent.position + Vector3.Scale(m_parent.lossyScale, localPosition); }
+            set { localPosition = m_parent is null ? value : Divide(value - m_parent.position, m_parent.lossyScale); }
         }
 
         public int childCount
@@ -278,9 +286,30 @@ namespace UnityEngine
 
         public void SetParent(Transform p_parent)
         {
+            SetParent(p_parent, true);
+        }
+
+        /// <summary>
+        /// As in Unity, p_worldPositionStays keeps the world position and scale by changing the
+        /// local ones.
+        /// </summary>
+        public void SetParent(Transform p_parent, bool p_worldPositionStays)
+        {
+            Vector3 worldPosition = position;
+            Vector3 worldScale = lossyScale;
             m_parent?.m_children.Remove(this);
             m_parent = p_parent;
             m_parent?.m_children.Add(this);
+            if (p_worldPositionStays)
+            {
+                position = worldPosition;
+                localScale = m_parent is null ? worldScale : Divide(worldScale, m_parent.lossyScale);
+            }
+        }
+
+        private static Vector3 Divide(Vector3 p_a, Vector3 p_b)
+        {
+            return new Vector3(p_a.x / p_b.x, p_a.y / p_b.y, p_a.z / p_b.z);
         }
 
         public void SetAsFirstSibling()
