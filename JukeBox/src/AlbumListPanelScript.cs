@@ -191,7 +191,7 @@ public class AlbumListPanelScript : MonoBehaviour
     /// </summary>
     public void CreateAlbumPanels()
     {
-        GameObject l_artist = null;
+        GameObject l_albumPanel = null;
         float l_width = 0;
         float l_height = 0;
 
@@ -211,34 +211,34 @@ public class AlbumListPanelScript : MonoBehaviour
 
         for (int i = 0; i < PANEL_COUNT; i++)
         {
-            l_artist = Instantiate(AlbumItemPrefab);
-            m_panelList.Add(l_artist);
+            l_albumPanel = Instantiate(AlbumItemPrefab);
+            m_panelList.Add(l_albumPanel);
 
-            l_artist.transform.SetParent(AlbumListContentPanel);
+            l_albumPanel.transform.SetParent(AlbumListContentPanel);
 
             switch (i)
             {
                 case 0:
-                    l_artist.transform.localPosition = new Vector3(l_width * (m_panelSpacing * -1f) + 5f, (l_height * m_panelSpacing) - 5f, 0);
+                    l_albumPanel.transform.localPosition = new Vector3(l_width * (m_panelSpacing * -1f) + 5f, (l_height * m_panelSpacing) - 5f, 0);
                     break;
                 case 1:
-                    l_artist.transform.localPosition = new Vector3(l_width * (m_panelSpacing * -1f) + 5f, (l_height * (m_panelSpacing * -1f)) - 5f, 0);
+                    l_albumPanel.transform.localPosition = new Vector3(l_width * (m_panelSpacing * -1f) + 5f, (l_height * (m_panelSpacing * -1f)) - 5f, 0);
                     break;
                 case 2:
-                    l_artist.transform.localPosition = new Vector3(l_width * m_panelSpacing, (l_height * m_panelSpacing) - 5f, 0);
+                    l_albumPanel.transform.localPosition = new Vector3(l_width * m_panelSpacing, (l_height * m_panelSpacing) - 5f, 0);
                     break;
                 case 3:
-                    l_artist.transform.localPosition = new Vector3(l_width * m_panelSpacing, (l_height * (m_panelSpacing * -1f)) - 5f, 0);
+                    l_albumPanel.transform.localPosition = new Vector3(l_width * m_panelSpacing, (l_height * (m_panelSpacing * -1f)) - 5f, 0);
                     break;
                 case 4:
                     // The spare panels start on the left column and are sent behind the siblings
                     // so the visible panels cover them.
-                    l_artist.transform.localPosition = m_panelList[0].transform.localPosition;
-                    l_artist.transform.SetAsFirstSibling();
+                    l_albumPanel.transform.localPosition = m_panelList[0].transform.localPosition;
+                    l_albumPanel.transform.SetAsFirstSibling();
                     break;
                 case 5:
-                    l_artist.transform.localPosition = m_panelList[1].transform.localPosition;
-                    l_artist.transform.SetAsFirstSibling();
+                    l_albumPanel.transform.localPosition = m_panelList[1].transform.localPosition;
+                    l_albumPanel.transform.SetAsFirstSibling();
                     break;
             }
         }
@@ -553,8 +553,8 @@ public class AlbumListPanelScript : MonoBehaviour
     /// </summary>
     public void Update()
     {
-        GameObject l_artistItem = null;
-        GameObject l_artistItem2 = null;
+        GameObject l_albumPanel = null;
+        GameObject l_albumPanel2 = null;
 
         float distanceMoved = 0f;
 
@@ -576,8 +576,8 @@ public class AlbumListPanelScript : MonoBehaviour
                 CurrentAlbumNumber += 2;
 
                 // Set to normal scale
-                l_artistItem = m_panelList[0];
-                l_artistItem2 = m_panelList[1];
+                l_albumPanel = m_panelList[0];
+                l_albumPanel2 = m_panelList[1];
                 m_panelList[2].transform.localScale = m_panelNormalScale;
                 m_panelList[3].transform.localScale = m_panelNormalScale;
 
@@ -586,8 +586,8 @@ public class AlbumListPanelScript : MonoBehaviour
                 m_panelList.RemoveAt(0);
                 m_panelList.RemoveAt(0);
 
-                m_panelList.Add(l_artistItem);
-                m_panelList.Add(l_artistItem2);
+                m_panelList.Add(l_albumPanel);
+                m_panelList.Add(l_albumPanel2);
                 return;
             }
             else
@@ -612,8 +612,8 @@ public class AlbumListPanelScript : MonoBehaviour
                     CurrentAlbumNumber = CurrentAlbumNumber - 1;
                 }
 
-                l_artistItem = m_panelList[m_panelList.Count - 1];
-                l_artistItem2 = m_panelList[m_panelList.Count - 2];
+                l_albumPanel = m_panelList[m_panelList.Count - 1];
+                l_albumPanel2 = m_panelList[m_panelList.Count - 2];
 
                 // Set to normal scale
                 m_panelList[0].transform.localScale = m_panelNormalScale;
@@ -624,8 +624,8 @@ public class AlbumListPanelScript : MonoBehaviour
                 m_panelList.RemoveAt(m_panelList.Count - 1);
                 m_panelList.RemoveAt(m_panelList.Count - 1);
 
-                m_panelList.Insert(0, l_artistItem);
-                m_panelList.Insert(0, l_artistItem2);
+                m_panelList.Insert(0, l_albumPanel);
+                m_panelList.Insert(0, l_albumPanel2);
                 return;
             }
             else

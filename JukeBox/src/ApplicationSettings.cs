@@ -398,14 +398,14 @@ public static class ApplicationSettings
 	public static void LoadPlayLists()
 	{
 		string fullPath = string.Empty;
-		string[] settingsSuperList;
-		string settingName = String.Empty;
+		string[] playListLines;
+		string playListName = String.Empty;
 
 		fullPath = GetFullDataPath(PLAY_LIST_FILENAME);
 		if (File.Exists(fullPath))
 		{
-			settingsSuperList = File.ReadAllLines(fullPath);
-			foreach (string entry in settingsSuperList)
+			playListLines = File.ReadAllLines(fullPath);
+			foreach (string entry in playListLines)
 			{
 				if (entry.StartsWith("#") || entry.Trim() == string.Empty)
 				{
@@ -415,15 +415,15 @@ public static class ApplicationSettings
 				{
 					// Double quotes in a playlist name become single quotes, so the names "a" and
 					// 'a' share one list.
-					settingName = entry.Substring(1, entry.LastIndexOf("]") - 1).Replace("\"", "'");
+					playListName = entry.Substring(1, entry.LastIndexOf("]") - 1).Replace("\"", "'");
 				}
                 else
                 {
-					if (!PlayLists.ContainsKey(settingName))
+					if (!PlayLists.ContainsKey(playListName))
 					{
-						PlayLists.Add(settingName, new List<string>());
+						PlayLists.Add(playListName, new List<string>());
 					}							
-					PlayLists[settingName].Add(entry);
+					PlayLists[playListName].Add(entry);
 				}
 			}
 		}

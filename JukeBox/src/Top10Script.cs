@@ -246,16 +246,16 @@ public class Top10Script : MonoBehaviour
 
     public void Update()
     {
-        Vector3 currPos = new Vector3();
-        float xPos = 0;
+        Vector3 currentScale = new Vector3();
+        float scaleSize = 0;
 
         // Shrinks by 0.05 a frame from scale 1, about 21 frames, until below zero; scale is then
         // reset to 1 so the next show opens full size.
         if(m_closeDialog)
         {
-            currPos = m_dialog.transform.localScale;
-            xPos = currPos.x;
-            if(xPos < 0)
+            currentScale = m_dialog.transform.localScale;
+            scaleSize = currentScale.x;
+            if(scaleSize < 0)
             {
                 m_dialog.transform.localScale = new Vector3(1, 1, 1);
                 m_closeDialog = false;
@@ -263,8 +263,8 @@ public class Top10Script : MonoBehaviour
             }
             else
             {
-                xPos += -0.05f;
-                m_dialog.transform.localScale = new Vector3(xPos, xPos, xPos);
+                scaleSize += -0.05f;
+                m_dialog.transform.localScale = new Vector3(scaleSize, scaleSize, scaleSize);
             }
         }
         // Keys are checked on release, so a held key fires once.
