@@ -64,10 +64,6 @@ public class AlbumPanelScript : MonoBehaviour {
             }
             l_mp3File = new FileInfo(l_song.FileName);
             l_folder = l_mp3File.Directory.FullName;
-            if (l_song.Mp3Data == null)
-            {
-                l_song.Mp3Data = ApplicationSettings.GetMp3TagFromFile(l_song.FileName);
-            }
             // The cover comes from the first song's embedded picture, else the first .jpg in that
             // song's folder, else the blank CD sprite.
             if (l_song.Mp3Data != null && l_song.Mp3Data.Tag.Pictures.Length > 0)

@@ -104,7 +104,6 @@ public class CurrentAlbumScript : MonoBehaviour
         string filename = p_mp3File.FileName;
 		string songLocation = string.Empty;
 		FileInfo fileInfo = null;
-        Mp3File mp3Data = p_mp3File;
         TagLib.File tagData = null;
         Texture2D texTmp = null;
         Sprite sp = null;
@@ -118,11 +117,11 @@ public class CurrentAlbumScript : MonoBehaviour
 		fileInfo = new FileInfo(filename);
 		songLocation = fileInfo.Directory.FullName;
 
-        if (mp3Data.Mp3Data == null)
+        if (p_mp3File.Mp3Data == null)
         {
-            mp3Data.Mp3Data = ApplicationSettings.GetMp3TagFromFile(filename);
+            p_mp3File.Mp3Data = ApplicationSettings.GetMp3TagFromFile(filename);
         }
-        tagData = mp3Data.Mp3Data;
+        tagData = p_mp3File.Mp3Data;
         // A file whose tag can't be read is already on the bad list; it is left out, so the next
         // song follows.
         if (tagData == null)
@@ -145,14 +144,14 @@ public class CurrentAlbumScript : MonoBehaviour
         }
         if (AdditionalInformationLabel != null)
         {
-            AdditionalInformationLabel.text = string.Format("\n<color=#FFFFFF>Album #:</color> {0}\n<color=#FFFFFF>Song #:</color> {1}", mp3Data.ParentAlbum.AlbumNumber, mp3Data.SongNumber);
+            AdditionalInformationLabel.text = string.Format("\n<color=#FFFFFF>Album #:</color> {0}\n<color=#FFFFFF>Song #:</color> {1}", p_mp3File.ParentAlbum.AlbumNumber, p_mp3File.SongNumber);
             if (tagData.Tag.Year != 0)
             {
                 AdditionalInformationLabel.text += string.Format("\n<color=#FFFFFF>Year:</color> {0}", tagData.Tag.Year);
             }
-            if (mp3Data.Genre != string.Empty)
+            if (p_mp3File.Genre != string.Empty)
             {
-			    AdditionalInformationLabel.text += string.Format("\n<color=#FFFFFF>Genre:</color> {0}", mp3Data.Genre);
+			    AdditionalInformationLabel.text += string.Format("\n<color=#FFFFFF>Genre:</color> {0}", p_mp3File.Genre);
 			}
 		}
 

@@ -81,7 +81,7 @@ public class KeyAssignmentScript : MonoBehaviour
         // The lambda captures newButton, so each click reports this button's own name.
         newButton = Instantiate(ButtonPrefab);
         newButton.name = p_keyName;
-        newButton.GetComponentInChildren<Text>().text = string.Format("{0}",p_buttonText);
+        newButton.GetComponentInChildren<Text>().text = p_buttonText;
         buttonScript = newButton.GetComponent<Button>();
         buttonScript.onClick.AddListener(() => ButtonClicked(newButton.name));
         newButton.transform.SetParent(MenuContent);

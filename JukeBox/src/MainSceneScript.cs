@@ -123,8 +123,6 @@ public class MainSceneScript : MonoBehaviour
 			// would also act on the album entry behind it.
 			if (IsDialogShowing()) return;
 
-			uAudioPlayer _audio = (uAudioPlayer) FindObjectOfType(typeof (uAudioPlayer));
-
 			// GetKey, not GetKeyUp, so holding a volume key keeps changing the volume every frame.
 			if (Input.GetKey((KeyCode)ApplicationSettings.VolumeUpKey))
 			{

@@ -36,12 +36,11 @@ public class QueuePanelScript : MonoBehaviour
 			QueueItemScript _queueItemControl = null;
 
 			//Clear Current Queue List
-			var _removeList = ContentPanel.transform;
 			// Children are removed from last to first. Destroy takes effect at frame end, so new
 			// rows are added next to old ones still going away.
 			for (var _previousSongCounter = ContentPanel.transform.childCount - 1; _previousSongCounter >= 0; _previousSongCounter--)
 			{
-				GameObject _removeObject = _removeList.transform.GetChild(_previousSongCounter).gameObject;
+				GameObject _removeObject = ContentPanel.transform.GetChild(_previousSongCounter).gameObject;
 				Destroy(_removeObject);
 			}
 

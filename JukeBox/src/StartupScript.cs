@@ -138,7 +138,7 @@ public class StartupScript : MonoBehaviour
 
                 if (ApplicationSettings.Mp3Cache.ContainsKey(fileName.ToLower()))
                 {
-                    newMp3File = (Mp3File)ApplicationSettings.Mp3Cache[fileName.ToLower()];
+                    newMp3File = ApplicationSettings.Mp3Cache[fileName.ToLower()];
                 }
                 else
                 {
@@ -191,7 +191,7 @@ public class StartupScript : MonoBehaviour
                 if (albumList.ContainsKey(newMp3File.AlbumName))
                 {
                     //existing album
-                    newAlbum = (Mp3Album)albumList[newMp3File.AlbumName];
+                    newAlbum = albumList[newMp3File.AlbumName];
                     newAlbum.SongList.Add(newMp3File);
                 }
                 else

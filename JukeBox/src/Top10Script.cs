@@ -143,11 +143,9 @@ public class Top10Script : MonoBehaviour
         GameObject newButton = null;
         Button currButton = null;
         TopSongItemScript song = null;
-        int playCount = p_playCount;
-        int skipCount = p_skipCount;
 
         //Create a new button with a listener that calls ButtonClicked() when you press it
-        newButton = (GameObject)Instantiate(ButtonPrefab);
+        newButton = Instantiate(ButtonPrefab);
         newButton.name = p_buttonNumber.ToString();
         song = newButton.GetComponent<TopSongItemScript>();
         song.Title = p_songTitle;
@@ -155,7 +153,7 @@ public class Top10Script : MonoBehaviour
         song.AlbumNumber = p_albumNumber;
         song.Number = p_buttonNumber;
         song.SongNumber = p_songNumber;
-        song.StatsInfo = string.Format("Artist: {0}, Song played {1:#,#0} times, skipped {2:#,#0} times.", p_artist, playCount, skipCount);
+        song.StatsInfo = string.Format("Artist: {0}, Song played {1:#,#0} times, skipped {2:#,#0} times.", p_artist, p_playCount, p_skipCount);
 
         currButton = newButton.GetComponent<Button>();
         currButton.onClick.AddListener(() => { ButtonClicked(newButton.name); } );
@@ -196,7 +194,7 @@ public class Top10Script : MonoBehaviour
             }
             if (ApplicationSettings.Mp3Cache.ContainsKey(song.SongFilename.ToLower()))
             {
-                mp3File = (Mp3File)ApplicationSettings.Mp3Cache[song.SongFilename.ToLower()];
+                mp3File = ApplicationSettings.Mp3Cache[song.SongFilename.ToLower()];
                 // Fallback when ParentAlbum is unset: matches the album by case-insensitive name,
                 // taking the first hit.
                 if (mp3File.ParentAlbum == null)

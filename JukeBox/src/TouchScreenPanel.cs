@@ -107,7 +107,7 @@ public class TouchScreenPanel : MonoBehaviour
                 {
                     // MoveTowards never overshoots, so the "else" stop is reached exactly.
                     DialogObject.transform.localPosition = Vector3.MoveTowards(DialogObject.transform.localPosition, 
-                        new Vector3(DialogObject.transform.localPosition.x, showingPos), (float)ApplicationSettings.GetAnimationSpeed(600) * Time.deltaTime);
+                        new Vector3(DialogObject.transform.localPosition.x, showingPos), ApplicationSettings.GetAnimationSpeed(600) * Time.deltaTime);
                 }
                 else
                 {
@@ -118,7 +118,7 @@ public class TouchScreenPanel : MonoBehaviour
                 if (DialogObject.transform.localPosition.y > hiddenPos)
                 {
                     DialogObject.transform.localPosition = Vector3.MoveTowards(DialogObject.transform.localPosition,
-                        new Vector3(DialogObject.transform.localPosition.x, hiddenPos), (float)ApplicationSettings.GetAnimationSpeed(600) * Time.deltaTime);
+                        new Vector3(DialogObject.transform.localPosition.x, hiddenPos), ApplicationSettings.GetAnimationSpeed(600) * Time.deltaTime);
                 }
                 else
                 {

@@ -133,7 +133,7 @@ public class TouchSearchPanelScript : MonoBehaviour
         foreach (char letter in VALID_INPUT_CHARS)
         {
             string charLetter = letter.ToString();
-            button = (GameObject)Instantiate(InputButtonPrefab);
+            button = Instantiate(InputButtonPrefab);
             button.GetComponent<Button>().GetComponentInChildren<Text>().text = charLetter;
             // charLetter is a new local each pass so every lambda keeps its own letter; the empty
             // command part still gives two items after the split.
@@ -223,7 +223,7 @@ public class TouchSearchPanelScript : MonoBehaviour
                 if (DialogObject.transform.localPosition.y < showingPos)
                 {
                     DialogObject.transform.localPosition = Vector3.MoveTowards(DialogObject.transform.localPosition,
-                        new Vector3(DialogObject.transform.localPosition.x, showingPos), (float)ApplicationSettings.GetAnimationSpeed(600) * Time.deltaTime);
+                        new Vector3(DialogObject.transform.localPosition.x, showingPos), ApplicationSettings.GetAnimationSpeed(600) * Time.deltaTime);
                 }
                 else
                 {
@@ -234,7 +234,7 @@ public class TouchSearchPanelScript : MonoBehaviour
                 if (DialogObject.transform.localPosition.y > hiddenPos)
                 {
                     DialogObject.transform.localPosition = Vector3.MoveTowards(DialogObject.transform.localPosition, 
-                        new Vector3(DialogObject.transform.localPosition.x, hiddenPos), (float)ApplicationSettings.GetAnimationSpeed(600) * Time.deltaTime);
+                        new Vector3(DialogObject.transform.localPosition.x, hiddenPos), ApplicationSettings.GetAnimationSpeed(600) * Time.deltaTime);
                 }
                 else
                 {
