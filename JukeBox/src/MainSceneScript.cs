@@ -29,7 +29,7 @@ public class MainSceneScript : MonoBehaviour
 		/// </summary>
 		public static string AlbumNumber = string.Empty;
 		/// <summary>
-		/// Digits typed so far for whichever number is being entered; Update trims it to 10
+		/// Digits typed so far for whichever number is being entered; Update trims it to 9
 		/// characters.
 		/// </summary>
 		public static string InputString = string.Empty;
@@ -64,7 +64,7 @@ public class MainSceneScript : MonoBehaviour
 				return;
 			}
 
-			VersionLabel.text = "Version 1.3";
+			VersionLabel.text = string.Format("Version {0}", ApplicationSettings.VERSION_NUMBER);
 
 			//Populate The Queue
 			QueuePanelScript.Instance().PopulateQueuePanel();

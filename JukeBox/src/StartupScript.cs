@@ -20,10 +20,10 @@ public class StartupScript : MonoBehaviour
 
     void Start()
     {
-        MainLabel.text = "Simple JukeBox 1.3";
+        MainLabel.text = string.Format("Simple JukeBox {0}", ApplicationSettings.VERSION_NUMBER);
 
         ApplicationSettings.DeleteRunLog();
-        ApplicationSettings.WriteLog("Simple JukeBox 1.3");
+        ApplicationSettings.WriteLog(string.Format("Simple JukeBox {0}", ApplicationSettings.VERSION_NUMBER));
 
         StartCoroutine(Startup());
     }
