@@ -38,7 +38,7 @@ public static class ApplicationSettings
     public static Dictionary<string, Mp3File> Mp3Cache = new Dictionary<string, Mp3File>();
     public static List<QueueItem> SongQueue = new List<QueueItem>();
 	/// <summary>
-	/// Only cleared on restart in the code shown here.
+	/// Only cleared on restart.
 	/// </summary>
 	public static List<QueueItem> PreviousSongs = new List<QueueItem>();
 	public static JukeBoxStats JukeStats = new JukeBoxStats();
@@ -620,7 +620,7 @@ public static class ApplicationSettings
         string fullPath = string.Empty;
         string[] keysSuperList;
         // Entries look like "NextPageKey = 275", and the value is later read with Convert.ToInt32.
-        string keyName = String.Empty; ;
+        string keyName = String.Empty;
         string keyValue = String.Empty;
         fullPath = GetFullDataPath(KEY_FILENAME);
         if (File.Exists(fullPath))
