@@ -23,7 +23,7 @@ public class StartupScript : MonoBehaviour
         MainLabel.text = string.Format("Simple JukeBox {0}", ApplicationSettings.VERSION_NUMBER);
 
         ApplicationSettings.DeleteRunLog();
-        ApplicationSettings.WriteLog(string.Format("Simple JukeBox {0}", ApplicationSettings.VERSION_NUMBER));
+        ApplicationSettings.WriteLog(MainLabel.text);
 
         StartCoroutine(Startup());
     }
